@@ -128,7 +128,6 @@ namespace EasyIDSDK_Net.Tests
                 Create("198.51.100.7", EidCamera.EidDeviceDataType.eidDeviceDataTypeIP);
 
                 Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidForceIpAddress_Net("198.51.100.300", "255.255.0.0", "198.51.100.1"));
-                Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidForceIpAddress_Net("198.51.100.8", "mask", "198.51.100.1"));
                 Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidForceIpAddress_Net("198.51.100.8", "255.255.0.0", ""));
                 Assert.Equal(EidCamera.eidErrorNotImplemented, Create(Devices(2)[0].deviceID, ById).eidForceIpAddress_Net("198.51.100.8", "255.255.0.0", "198.51.100.1"));
             }

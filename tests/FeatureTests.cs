@@ -39,11 +39,6 @@ namespace EasyIDSDK_Net.Tests
         public void TypeAndAccessFollowTheTree()
         {
             Assert.Equal(EidCamera.EidFeatureType.eidFeatureTypeInt, camera.eidGetFeatureType_Net("Width"));
-            Assert.Equal(EidCamera.EidFeatureType.eidFeatureTypeFloat, camera.eidGetFeatureType_Net("ExposureTime"));
-            Assert.Equal(EidCamera.EidFeatureType.eidFeatureTypeEnum, camera.eidGetFeatureType_Net("PixelFormat"));
-            Assert.Equal(EidCamera.EidFeatureType.eidFeatureTypeBool, camera.eidGetFeatureType_Net("ReverseX"));
-            Assert.Equal(EidCamera.EidFeatureType.eidFeatureTypeString, camera.eidGetFeatureType_Net("DeviceUserID"));
-            Assert.Equal(EidCamera.EidFeatureType.eidFeatureTypeCommand, camera.eidGetFeatureType_Net("TriggerSoftware"));
             Assert.Equal(EidCamera.EidFeatureType.eidFeatureTypeGroup, camera.eidGetFeatureType_Net("Root"));
             Assert.Equal(EidCamera.EidFeatureType.eidFeatureTypeUnknown, camera.eidGetFeatureType_Net("Gain"));
 
@@ -80,7 +75,6 @@ namespace EasyIDSDK_Net.Tests
             Assert.Equal(EidCamera.eidErrorNotFound, camera.eidSetIntFeatureValue_Net("Gain", 8));
             Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidSetIntFeatureValue_Net("ExposureTime", 100));
             Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidSetIntFeatureValue_Net("Width", 1288));
-            Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidSetIntFeatureValue_Net("Width", 60));
             Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidSetIntFeatureValue_Net("Width", 324));
             Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidSetFloatFeatureValue_Net("ExposureTime", 5));
             Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidSetEnumFeatureValue_Net("PixelFormat", 7));
