@@ -252,7 +252,7 @@ __attribute__((constructor)) static void init(void)
 }
 
 /* The camera behind a live handle, or NULL; called with the lock held. */
-static Camera *camera(void *h)
+static Camera *find_camera(void *h)
 {
     for (Handle *p = handles; p; p = p->next)
         if (p == h)
@@ -373,7 +373,7 @@ void *eidCreateDevice(const char *data, int type)
 void eidReleaseHandle(void *handle)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(handle);
+    Camera *c = find_camera(handle);
     if (c) {
         for (Handle **p = &handles; *p; p = &(*p)->next)
             if (*p == handle) {
@@ -397,20 +397,20 @@ void eidReleaseHandle(void *handle)
     pthread_mutex_unlock(&lock);
 }
 
-int eidGetDeviceInfo(void *camera_, EidDeviceInfo *info)
+int eidGetDeviceInfo(void *camera, EidDeviceInfo *info)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     if (c)
         *info = c->info;
     pthread_mutex_unlock(&lock);
     return c ? eidErrorOK : eidErrorInvalidHandle;
 }
 
-int eidOpenDevice(void *camera_)
+int eidOpenDevice(void *camera)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     int rc = !c ? eidErrorInvalidHandle : c->open ? eidErrorRepeatOperation : eidErrorOK;
     EidConnectionCallback cb = rc ? NULL : c->connCb;
     void *userData = c ? c->connData : NULL;
@@ -421,10 +421,10 @@ int eidOpenDevice(void *camera_)
     return rc;
 }
 
-int eidCloseDevice(void *camera_)
+int eidCloseDevice(void *camera)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     int rc = !c ? eidErrorInvalidHandle : !c->open ? eidErrorNotConnected : eidErrorOK;
     EidConnectionCallback cb = rc ? NULL : c->connCb;
     void *userData = c ? c->connData : NULL;
@@ -437,20 +437,20 @@ int eidCloseDevice(void *camera_)
     return rc;
 }
 
-int eidIsDeviceOpen(void *camera_)
+int eidIsDeviceOpen(void *camera)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     int open = c && c->open;
     pthread_mutex_unlock(&lock);
     return open;
 }
 
-int eidForceIpAddress(void *camera_, const char *ipAddr, const char *subnetMask, const char *gateway)
+int eidForceIpAddress(void *camera, const char *ipAddr, const char *subnetMask, const char *gateway)
 {
     struct in_addr a;
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     int rc = !c ? eidErrorInvalidHandle
            : c->info.interfaceType != eidInterfaceTypeGige ? eidErrorNotImplemented
            : inet_pton(AF_INET, ipAddr, &a) == 1 && inet_pton(AF_INET, subnetMask, &a) == 1
@@ -500,7 +500,7 @@ static int writeable(Camera *c, int f)
 static int enter(void *h, const char *name, int type, Camera **c, int *f)
 {
     pthread_mutex_lock(&lock);
-    if (!(*c = camera(h)))
+    if (!(*c = find_camera(h)))
         return eidErrorInvalidHandle;
     if (!(*c)->open)
         return eidErrorNotConnected;
@@ -589,75 +589,75 @@ static const char *symbol(Camera *c, int f)
     return "";
 }
 
-int eidGetFeatureType(void *camera_, const char *name)
+int eidGetFeatureType(void *camera, const char *name)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeUnknown, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeUnknown, &c, &f);
     pthread_mutex_unlock(&lock);
     return rc ? eidFeatureTypeUnknown : features[f].type;
 }
 
-int eidIsFeatureValid(void *camera_, const char *name)
+int eidIsFeatureValid(void *camera, const char *name)
 {
     Camera *c;
     int f;
-    int ok = !enter(camera_, name, eidFeatureTypeUnknown, &c, &f);
+    int ok = !enter(camera, name, eidFeatureTypeUnknown, &c, &f);
     pthread_mutex_unlock(&lock);
     return ok;
 }
 
-int eidIsFeatureAvailable(void *camera_, const char *name)
+int eidIsFeatureAvailable(void *camera, const char *name)
 {
     Camera *c;
     int f;
-    int ok = !enter(camera_, name, eidFeatureTypeUnknown, &c, &f) && available(c, f);
+    int ok = !enter(camera, name, eidFeatureTypeUnknown, &c, &f) && available(c, f);
     pthread_mutex_unlock(&lock);
     return ok;
 }
 
-int eidIsFeatureReadable(void *camera_, const char *name)
+int eidIsFeatureReadable(void *camera, const char *name)
 {
     Camera *c;
     int f;
-    int ok = !enter(camera_, name, eidFeatureTypeUnknown, &c, &f) && readable(c, f);
+    int ok = !enter(camera, name, eidFeatureTypeUnknown, &c, &f) && readable(c, f);
     pthread_mutex_unlock(&lock);
     return ok;
 }
 
-int eidIsFeatureWriteable(void *camera_, const char *name)
+int eidIsFeatureWriteable(void *camera, const char *name)
 {
     Camera *c;
     int f;
-    int ok = !enter(camera_, name, eidFeatureTypeUnknown, &c, &f) && writeable(c, f);
+    int ok = !enter(camera, name, eidFeatureTypeUnknown, &c, &f) && writeable(c, f);
     pthread_mutex_unlock(&lock);
     return ok;
 }
 
-int eidGetIntFeatureValue(void *camera_, const char *name, int64_t *value)
+int eidGetIntFeatureValue(void *camera, const char *name, int64_t *value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeInt, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeInt, &c, &f);
     if (!rc)
         *value = c->val[f].i;
     pthread_mutex_unlock(&lock);
     return rc;
 }
 
-int eidSetIntFeatureValue(void *camera_, const char *name, int64_t value)
+int eidSetIntFeatureValue(void *camera, const char *name, int64_t value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeInt, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeInt, &c, &f);
     return leave(c, f, rc ? rc : set_int(c, f, value));
 }
 
-int eidGetIntFeatureInfo(void *camera_, const char *name, EidIntFeatureInfo *info)
+int eidGetIntFeatureInfo(void *camera, const char *name, EidIntFeatureInfo *info)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeInt, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeInt, &c, &f);
     if (!rc) {
         info->current = c->val[f].i;
         info->min = features[f].min;
@@ -668,30 +668,30 @@ int eidGetIntFeatureInfo(void *camera_, const char *name, EidIntFeatureInfo *inf
     return rc;
 }
 
-int eidGetFloatFeatureValue(void *camera_, const char *name, double *value)
+int eidGetFloatFeatureValue(void *camera, const char *name, double *value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeFloat, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeFloat, &c, &f);
     if (!rc)
         *value = c->val[f].f;
     pthread_mutex_unlock(&lock);
     return rc;
 }
 
-int eidSetFloatFeatureValue(void *camera_, const char *name, double value)
+int eidSetFloatFeatureValue(void *camera, const char *name, double value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeFloat, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeFloat, &c, &f);
     return leave(c, f, rc ? rc : set_float(c, f, value));
 }
 
-int eidGetFloatFeatureInfo(void *camera_, const char *name, EidFloatFeatureInfo *info)
+int eidGetFloatFeatureInfo(void *camera, const char *name, EidFloatFeatureInfo *info)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeFloat, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeFloat, &c, &f);
     if (!rc) {
         info->current = c->val[f].f;
         info->min = features[f].fmin;
@@ -702,22 +702,22 @@ int eidGetFloatFeatureInfo(void *camera_, const char *name, EidFloatFeatureInfo 
     return rc;
 }
 
-int eidGetBoolFeatureValue(void *camera_, const char *name, int *value)
+int eidGetBoolFeatureValue(void *camera, const char *name, int *value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeBool, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeBool, &c, &f);
     if (!rc)
         *value = (int)c->val[f].i;
     pthread_mutex_unlock(&lock);
     return rc;
 }
 
-int eidSetBoolFeatureValue(void *camera_, const char *name, int value)
+int eidSetBoolFeatureValue(void *camera, const char *name, int value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeBool, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeBool, &c, &f);
     return leave(c, f, rc ? rc : set_bool(c, f, value));
 }
 
@@ -733,30 +733,30 @@ static int copy_out(const char *text, char *value, uint32_t *size)
     return eidErrorOK;
 }
 
-int eidGetStringFeatureValue(void *camera_, const char *name, char *value, uint32_t *size)
+int eidGetStringFeatureValue(void *camera, const char *name, char *value, uint32_t *size)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeString, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeString, &c, &f);
     if (!rc)
         rc = copy_out(c->val[f].s, value, size);
     pthread_mutex_unlock(&lock);
     return rc;
 }
 
-int eidSetStringFeatureValue(void *camera_, const char *name, const char *value)
+int eidSetStringFeatureValue(void *camera, const char *name, const char *value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeString, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeString, &c, &f);
     return leave(c, f, rc ? rc : set_string(c, f, value));
 }
 
-int eidGetStringFeatureInfo(void *camera_, const char *name, EidStringFeatureInfo *info)
+int eidGetStringFeatureInfo(void *camera, const char *name, EidStringFeatureInfo *info)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeString, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeString, &c, &f);
     if (!rc) {
         info->maxLen = (uint32_t)features[f].max;
         snprintf(info->value, sizeof info->value, "%s", c->val[f].s);
@@ -765,49 +765,49 @@ int eidGetStringFeatureInfo(void *camera_, const char *name, EidStringFeatureInf
     return rc;
 }
 
-int eidGetEnumFeatureValue(void *camera_, const char *name, uint64_t *value)
+int eidGetEnumFeatureValue(void *camera, const char *name, uint64_t *value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeEnum, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeEnum, &c, &f);
     if (!rc)
         *value = (uint64_t)c->val[f].i;
     pthread_mutex_unlock(&lock);
     return rc;
 }
 
-int eidSetEnumFeatureValue(void *camera_, const char *name, uint64_t value)
+int eidSetEnumFeatureValue(void *camera, const char *name, uint64_t value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeEnum, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeEnum, &c, &f);
     return leave(c, f, rc ? rc : set_enum(c, f, value));
 }
 
-int eidGetEnumFeatureSymbol(void *camera_, const char *name, char *value, uint32_t size)
+int eidGetEnumFeatureSymbol(void *camera, const char *name, char *value, uint32_t size)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeEnum, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeEnum, &c, &f);
     if (!rc)
         rc = copy_out(symbol(c, f), value, &size);
     pthread_mutex_unlock(&lock);
     return rc;
 }
 
-int eidSetEnumFeatureSymbol(void *camera_, const char *name, const char *value)
+int eidSetEnumFeatureSymbol(void *camera, const char *name, const char *value)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeEnum, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeEnum, &c, &f);
     return leave(c, f, rc ? rc : set_symbol(c, f, value));
 }
 
-int eidGetEnumFeatureEntryList(void *camera_, const char *name, EidEnumFeatureEntryList *entryList)
+int eidGetEnumFeatureEntryList(void *camera, const char *name, EidEnumFeatureEntryList *entryList)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeEnum, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeEnum, &c, &f);
     if (!rc) {
         entryList->num = features[f].entryNum;
         memcpy(entryList->entryList, features[f].entries, sizeof(EidEnumFeatureEntry) * (size_t)entryList->num);
@@ -816,11 +816,11 @@ int eidGetEnumFeatureEntryList(void *camera_, const char *name, EidEnumFeatureEn
     return rc;
 }
 
-int eidExecCommandFeature(void *camera_, const char *name)
+int eidExecCommandFeature(void *camera, const char *name)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeCommand, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeCommand, &c, &f);
     if (!rc && !available(c, f))
         rc = eidErrorWriteDataFail;
     if (!rc && f == fTriggerSoftware && c->grabbing) {
@@ -831,11 +831,11 @@ int eidExecCommandFeature(void *camera_, const char *name)
     return rc;
 }
 
-int eidEnumFeatureChildren(void *camera_, const char *name, EidEnumFeatureChildrenCallback fn, void *userData)
+int eidEnumFeatureChildren(void *camera, const char *name, EidEnumFeatureChildrenCallback fn, void *userData)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, name, eidFeatureTypeGroup, &c, &f);
+    int rc = enter(camera, name, eidFeatureTypeGroup, &c, &f);
     pthread_mutex_unlock(&lock);
     for (int i = 0; !rc && i < 4 && features[f].children[i]; i++)
         fn(features[f].children[i], userData);
@@ -844,11 +844,11 @@ int eidEnumFeatureChildren(void *camera_, const char *name, EidEnumFeatureChildr
 
 /* Configuration and feature description */
 
-int eidSaveDeviceConfig(void *camera_, const char *path)
+int eidSaveDeviceConfig(void *camera, const char *path)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, NULL, eidFeatureTypeUnknown, &c, &f);
+    int rc = enter(camera, NULL, eidFeatureTypeUnknown, &c, &f);
     FILE *out = rc ? NULL : fopen(path, "w");
     if (!rc && !out)
         rc = eidErrorWriteFileFail;
@@ -891,11 +891,11 @@ static int apply(Camera *c, int f, const char *text)
     }
 }
 
-int eidLoadDeviceConfig(void *camera_, const char *path, EidErrorList *errorList)
+int eidLoadDeviceConfig(void *camera, const char *path, EidErrorList *errorList)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, NULL, eidFeatureTypeUnknown, &c, &f);
+    int rc = enter(camera, NULL, eidFeatureTypeUnknown, &c, &f);
     FILE *in = rc ? NULL : fopen(path, "r");
     if (!rc && !in)
         rc = eidErrorOpenFileFail;
@@ -938,14 +938,14 @@ int eidLoadDeviceConfig(void *camera_, const char *path, EidErrorList *errorList
     return rc;
 }
 
-int eidDownloadGenICamXML(void *camera_, const char *path)
+int eidDownloadGenICamXML(void *camera, const char *path)
 {
     static const char *const typeNames[] = {
         "Unknown", "Integer", "Float", "Enumeration", "Boolean", "String", "Command", "Category"
     };
     Camera *c;
     int f;
-    int rc = enter(camera_, NULL, eidFeatureTypeUnknown, &c, &f);
+    int rc = enter(camera, NULL, eidFeatureTypeUnknown, &c, &f);
     pthread_mutex_unlock(&lock);
     FILE *out = rc ? NULL : fopen(path, "w");
     if (!rc && !out)
@@ -1078,11 +1078,11 @@ static void *grab(void *arg)
     return NULL;
 }
 
-int eidStartGrabbing(void *camera_, int bufferCount)
+int eidStartGrabbing(void *camera, int bufferCount)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, NULL, eidFeatureTypeUnknown, &c, &f);
+    int rc = enter(camera, NULL, eidFeatureTypeUnknown, &c, &f);
     if (!rc && bufferCount < 1)
         rc = eidErrorInvalidParameter;
     if (!rc && c->grabbing)
@@ -1097,43 +1097,43 @@ int eidStartGrabbing(void *camera_, int bufferCount)
     return rc;
 }
 
-int eidStopGrabbing(void *camera_)
+int eidStopGrabbing(void *camera)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, NULL, eidFeatureTypeUnknown, &c, &f);
+    int rc = enter(camera, NULL, eidFeatureTypeUnknown, &c, &f);
     if (!rc)
         stop_grabbing(c);
     pthread_mutex_unlock(&lock);
     return rc;
 }
 
-int eidIsGrabbing(void *camera_)
+int eidIsGrabbing(void *camera)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     int grabbing = c && c->grabbing;
     pthread_mutex_unlock(&lock);
     return grabbing;
 }
 
-int eidClearFrameBuffer(void *camera_)
+int eidClearFrameBuffer(void *camera)
 {
     Camera *c;
     int f;
-    int rc = enter(camera_, NULL, eidFeatureTypeUnknown, &c, &f);
+    int rc = enter(camera, NULL, eidFeatureTypeUnknown, &c, &f);
     if (!rc)
         drop_frames(c);
     pthread_mutex_unlock(&lock);
     return rc;
 }
 
-void *eidGetFrame(void *camera_, uint32_t timeout)
+void *eidGetFrame(void *camera, uint32_t timeout)
 {
     struct timespec t = after(timeout);
     Frame *f = NULL;
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     while (c && !c->queue && pthread_cond_timedwait(&cond, &lock, &t) != ETIMEDOUT)
         ;
     if (c && c->queue) {
@@ -1171,10 +1171,10 @@ int eidGetFrameInfo(void *frame, EidFrameInfo *info)
 
 /* Callbacks */
 
-int eidRegisterFrameCallback(void *camera_, EidFrameCallback cb, void *userData)
+int eidRegisterFrameCallback(void *camera, EidFrameCallback cb, void *userData)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     if (c) {
         c->frameCb = cb;
         c->frameData = userData;
@@ -1183,10 +1183,10 @@ int eidRegisterFrameCallback(void *camera_, EidFrameCallback cb, void *userData)
     return c ? eidErrorOK : eidErrorInvalidHandle;
 }
 
-int eidRegisterConnectionCallback(void *camera_, EidConnectionCallback cb, void *userData)
+int eidRegisterConnectionCallback(void *camera, EidConnectionCallback cb, void *userData)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     if (c) {
         c->connCb = cb;
         c->connData = userData;
@@ -1195,10 +1195,10 @@ int eidRegisterConnectionCallback(void *camera_, EidConnectionCallback cb, void 
     return c ? eidErrorOK : eidErrorInvalidHandle;
 }
 
-int eidRegisterFeatureUpdateCallback(void *camera_, EidFeatureUpdateCallback cb, void *userData)
+int eidRegisterFeatureUpdateCallback(void *camera, EidFeatureUpdateCallback cb, void *userData)
 {
     pthread_mutex_lock(&lock);
-    Camera *c = camera(camera_);
+    Camera *c = find_camera(camera);
     if (c) {
         c->featCb = cb;
         c->featData = userData;
