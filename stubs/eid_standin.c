@@ -947,11 +947,11 @@ int eidDownloadGenICamXML(void *camera, const char *path)
     int f;
     int rc = enter(camera, NULL, eidFeatureTypeUnknown, &c, &f);
     pthread_mutex_unlock(&lock);
-    FILE *out = rc ? NULL : fopen(path, "w");
-    if (!rc && !out)
-        return eidErrorWriteFileFail;
     if (rc)
         return rc;
+    FILE *out = fopen(path, "w");
+    if (!out)
+        return eidErrorWriteFileFail;
     fprintf(out, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<RegisterDescription>\n");
     for (f = 0; f < FEATURE_NUM; f++) {
         const Feature *d = &features[f];
@@ -1146,27 +1146,31 @@ void *eidGetFrame(void *camera, uint32_t timeout)
     return f;
 }
 
+/* The frame that the caller holds at address frame, or NULL; called with the lock held. */
+static Frame *find_held(void *frame)
+{
+    for (Frame *f = held; f; f = f->next)
+        if (f == frame)
+            return f;
+    return NULL;
+}
+
 int eidIsFrameValid(void *frame)
 {
     pthread_mutex_lock(&lock);
-    int valid = 0;
-    for (Frame *f = held; f && !valid; f = f->next)
-        valid = f == frame;
+    int valid = find_held(frame) != NULL;
     pthread_mutex_unlock(&lock);
     return valid;
 }
 
 int eidGetFrameInfo(void *frame, EidFrameInfo *info)
 {
-    int rc = eidErrorInvalidHandle;
     pthread_mutex_lock(&lock);
-    for (Frame *f = held; f && rc; f = f->next)
-        if (f == frame) {
-            *info = f->info;
-            rc = eidErrorOK;
-        }
+    Frame *f = find_held(frame);
+    if (f)
+        *info = f->info;
     pthread_mutex_unlock(&lock);
-    return rc;
+    return f ? eidErrorOK : eidErrorInvalidHandle;
 }
 
 /* Callbacks */
