@@ -355,43 +355,43 @@ namespace EasyIDSDK_Net
             /// <summary>
             /// Camera id
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EID_INFO_STR_LEN)]
             public string deviceID;
             
             /// <summary>
             /// Camera name
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = EID_INFO_STR_LEN)]
             public byte[] cameraName;
 
             /// <summary>
             /// Serial number
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64) ]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EID_INFO_STR_LEN) ]
             public string serialNumber;
 
             /// <summary>
             /// Vendor name
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EID_INFO_STR_LEN)]
             public string vendorName;
             
             /// <summary>
             /// Model name
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EID_INFO_STR_LEN)]
             public string modelName;
             
             /// <summary>
             /// Manufacture info
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EID_INFO_STR_LEN)]
             public string manufactureInfo;
             
             /// <summary>
             /// Firmware version
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EID_INFO_STR_LEN)]
             public string deviceVersion;
             
             /// <summary>
