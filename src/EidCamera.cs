@@ -657,9 +657,9 @@ namespace EasyIDSDK_Net
         /// <summary>
         /// Connection callback function
         /// </summary>
-        /// <param name="frameInfo"></param>
+        /// <param name="connectionInfo"></param>
         /// <param name="userData"></param>
-        public delegate void EidConnectionCallback(ref EidConnectionInfo frameInfo, IntPtr userData);
+        public delegate void EidConnectionCallback(ref EidConnectionInfo connectionInfo, IntPtr userData);
         
         /// <summary>
         /// Feature callback function

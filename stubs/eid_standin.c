@@ -138,7 +138,7 @@ _Static_assert(sizeof(EidFrameInfo) == 312 && offsetof(EidFrameInfo, isJpeg) == 
 _Static_assert(sizeof(EidCodeInfo) == 312 && sizeof(EidConnectionInfo) == 68, "EidCodeInfo");
 
 typedef void (*EidFrameCallback)(EidFrameInfo *frameInfo, void *userData);
-typedef void (*EidConnectionCallback)(EidConnectionInfo *frameInfo, void *userData);
+typedef void (*EidConnectionCallback)(EidConnectionInfo *connectionInfo, void *userData);
 typedef void (*EidFeatureUpdateCallback)(const char *name, void *userData);
 typedef void (*EidEnumFeatureChildrenCallback)(const char *name, void *userData);
 
