@@ -16,12 +16,12 @@ namespace EasyIDSDK_Net.Tests
         private readonly List<EidCamera> created = new List<EidCamera>();
 
         /// <summary>
-        /// The cameras that eidEnumDevices_Net lists for the interface bit mask type.
+        /// The cameras that eidEnumDevices_Net lists for the interface type.
         /// </summary>
-        protected static EidCamera.EidDeviceInfo[] Devices(uint type)
+        protected static EidCamera.EidDeviceInfo[] Devices(EidCamera.EidInterfaceType type)
         {
             EidCamera.EidDeviceList list = new EidCamera.EidDeviceList();
-            Assert.Equal(EidCamera.eidErrorOK, EidCamera.eidEnumDevices_Net(ref list, type));
+            Assert.Equal(EidCamera.eidErrorOK, EidCamera.eidEnumDevices_Net(ref list, unchecked((uint)type)));
             EidCamera.EidDeviceInfo[] infos = new EidCamera.EidDeviceInfo[list.num];
             int size = Marshal.SizeOf(typeof(EidCamera.EidDeviceInfo));
             for (int i = 0; i < infos.Length; i++)
@@ -60,7 +60,7 @@ namespace EasyIDSDK_Net.Tests
         /// </summary>
         protected EidCamera OpenGige()
         {
-            EidCamera camera = Create(Devices(1)[0].deviceID, EidCamera.EidDeviceDataType.eidDeviceDataTypeID);
+            EidCamera camera = Create(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeGige)[0].deviceID, EidCamera.EidDeviceDataType.eidDeviceDataTypeID);
             Assert.Equal(EidCamera.eidErrorOK, camera.eidOpenDevice_Net());
             return camera;
         }

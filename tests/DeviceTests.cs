@@ -6,7 +6,7 @@ using Xunit;
 namespace EasyIDSDK_Net.Tests
 {
     /// <summary>
-    /// Finding, creating, describing, connecting and re-addressing cameras (J1 to J7).
+    /// Finding, creating, describing, connecting and re-addressing cameras.
     /// </summary>
     public class DeviceTests : CameraTest
     {
@@ -21,9 +21,9 @@ namespace EasyIDSDK_Net.Tests
         [Fact]
         public void EnumDevicesFiltersByInterface()
         {
-            EidCamera.EidDeviceInfo[] all = Devices(unchecked((uint)EidCamera.EidInterfaceType.eidInterfaceTypeAll));
-            EidCamera.EidDeviceInfo gige = Assert.Single(Devices(1));
-            EidCamera.EidDeviceInfo usb = Assert.Single(Devices(2));
+            EidCamera.EidDeviceInfo[] all = Devices(EidCamera.EidInterfaceType.eidInterfaceTypeAll);
+            EidCamera.EidDeviceInfo gige = Assert.Single(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeGige));
+            EidCamera.EidDeviceInfo usb = Assert.Single(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeUsb));
             Assert.Equal(2, all.Length);
             Assert.Equal(EidCamera.EidInterfaceType.eidInterfaceTypeGige, gige.interfaceType);
             Assert.Equal(EidCamera.EidInterfaceType.eidInterfaceTypeUsb, usb.interfaceType);
@@ -36,8 +36,8 @@ namespace EasyIDSDK_Net.Tests
         [Fact]
         public void CreateFindsTheCameraByEachDataType()
         {
-            EidCamera.EidDeviceInfo gige = Devices(1)[0];
-            EidCamera.EidDeviceInfo usb = Devices(2)[0];
+            EidCamera.EidDeviceInfo gige = Devices(EidCamera.EidInterfaceType.eidInterfaceTypeGige)[0];
+            EidCamera.EidDeviceInfo usb = Devices(EidCamera.EidInterfaceType.eidInterfaceTypeUsb)[0];
             var keys = new (string, EidCamera.EidDeviceDataType, string)[]
             {
                 (gige.deviceID, ById, gige.serialNumber),
@@ -60,7 +60,7 @@ namespace EasyIDSDK_Net.Tests
         public void ReleaseClosesTheCameraAndIgnoresUnknownHandles()
         {
             EidCamera camera = OpenGige();
-            EidCamera other = Create(Devices(1)[0].deviceID, ById);
+            EidCamera other = Create(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeGige)[0].deviceID, ById);
             Assert.True(other.eidIsDeviceOpen_Net());
             camera.eidReleaseHandle_Net();
             Assert.False(other.eidIsDeviceOpen_Net());
@@ -77,7 +77,7 @@ namespace EasyIDSDK_Net.Tests
         [Fact]
         public void DeviceInfoDescribesTheCamera()
         {
-            EidCamera.EidDeviceInfo listed = Devices(2)[0];
+            EidCamera.EidDeviceInfo listed = Devices(EidCamera.EidInterfaceType.eidInterfaceTypeUsb)[0];
             EidCamera.EidDeviceInfo info = new EidCamera.EidDeviceInfo();
             Assert.Equal(EidCamera.eidErrorOK, Create(listed.serialNumber, EidCamera.EidDeviceDataType.eidDeviceDataTypeSN).eidGetDeviceInfo_Net(ref info));
             Assert.Equal(EidCamera.EidDeviceType.eidDeviceTypeUSB, info.deviceType);
@@ -102,7 +102,7 @@ namespace EasyIDSDK_Net.Tests
         [Fact]
         public void ConnectionCallbackTellsOnlineAndOffline()
         {
-            EidCamera camera = Create(Devices(2)[0].deviceID, ById);
+            EidCamera camera = Create(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeUsb)[0].deviceID, ById);
             var seen = new List<(EidCamera.EidConnectionState, IntPtr)>();
             EidCamera.EidConnectionCallback cb = (ref EidCamera.EidConnectionInfo info, IntPtr userData) => seen.Add((info.state, userData));
             Assert.Equal(EidCamera.eidErrorOK, camera.eidRegisterConnectionCallback_Net(cb, (IntPtr)42));
@@ -115,12 +115,12 @@ namespace EasyIDSDK_Net.Tests
         [Fact]
         public void ForceIpReaddressesAGigeCamera()
         {
-            EidCamera.EidGigeDeviceInfo before = Gige(Devices(1)[0]);
-            EidCamera camera = Create(Devices(1)[0].deviceID, ById);
+            EidCamera.EidGigeDeviceInfo before = Gige(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeGige)[0]);
+            EidCamera camera = Create(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeGige)[0].deviceID, ById);
             try
             {
                 Assert.Equal(EidCamera.eidErrorOK, camera.eidForceIpAddress_Net("198.51.100.7", "255.255.0.0", "198.51.100.1"));
-                EidCamera.EidGigeDeviceInfo listed = Gige(Devices(1)[0]);
+                EidCamera.EidGigeDeviceInfo listed = Gige(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeGige)[0]);
                 Assert.Equal(("198.51.100.7", "255.255.0.0", "198.51.100.1"), (listed.ipAddress, listed.subnetMask, listed.defaultGateWay));
                 EidCamera.EidDeviceInfo info = new EidCamera.EidDeviceInfo();
                 camera.eidGetDeviceInfo_Net(ref info);
@@ -129,7 +129,7 @@ namespace EasyIDSDK_Net.Tests
 
                 Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidForceIpAddress_Net("198.51.100.300", "255.255.0.0", "198.51.100.1"));
                 Assert.Equal(EidCamera.eidErrorInvalidParameter, camera.eidForceIpAddress_Net("198.51.100.8", "255.255.0.0", ""));
-                Assert.Equal(EidCamera.eidErrorNotImplemented, Create(Devices(2)[0].deviceID, ById).eidForceIpAddress_Net("198.51.100.8", "255.255.0.0", "198.51.100.1"));
+                Assert.Equal(EidCamera.eidErrorNotImplemented, Create(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeUsb)[0].deviceID, ById).eidForceIpAddress_Net("198.51.100.8", "255.255.0.0", "198.51.100.1"));
             }
             finally
             {

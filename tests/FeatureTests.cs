@@ -10,7 +10,7 @@ using Xunit;
 namespace EasyIDSDK_Net.Tests
 {
     /// <summary>
-    /// Features, configuration files and the feature description (J8 to J18).
+    /// Features, configuration files and the feature description.
     /// </summary>
     public class FeatureTests : CameraTest
     {
@@ -211,7 +211,7 @@ namespace EasyIDSDK_Net.Tests
             Assert.Equal(new[] { "DeviceUserID", "Width", "Height", "PixelFormat", "ReverseX", "ExposureTime", "TriggerMode" }, lines.Select(l => l.Split('=')[0]));
             Assert.Contains("PixelFormat=RGB8", lines);
 
-            EidCamera usb = Create(Devices(2)[0].deviceID, EidCamera.EidDeviceDataType.eidDeviceDataTypeID);
+            EidCamera usb = Create(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeUsb)[0].deviceID, EidCamera.EidDeviceDataType.eidDeviceDataTypeID);
             usb.eidOpenDevice_Net();
             EidCamera.EidErrorList errors = new EidCamera.EidErrorList();
             Assert.Equal(EidCamera.eidErrorOK, usb.eidLoadDeviceConfig_Net(path, ref errors));

@@ -9,7 +9,7 @@ using Xunit;
 namespace EasyIDSDK_Net.Tests
 {
     /// <summary>
-    /// Acquisition, frames with their barcodes, and frame events (J19 to J21).
+    /// Acquisition, frames with their barcodes, and frame events.
     /// </summary>
     public class GrabTests : CameraTest
     {
@@ -80,7 +80,7 @@ namespace EasyIDSDK_Net.Tests
 
             camera.eidOpenDevice_Net();
             camera.eidStartGrabbing_Net(1);
-            EidCamera other = Create(Devices(1)[0].deviceID, EidCamera.EidDeviceDataType.eidDeviceDataTypeID);
+            EidCamera other = Create(Devices(EidCamera.EidInterfaceType.eidInterfaceTypeGige)[0].deviceID, EidCamera.EidDeviceDataType.eidDeviceDataTypeID);
             camera.eidReleaseHandle_Net();
             Assert.False(other.eidIsGrabbing_Net());
         }
