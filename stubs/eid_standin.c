@@ -223,15 +223,15 @@ static void describe(Camera *c, int type, const char *sn, const char *model, con
 {
     EidDeviceInfo *d = &c->info;
     d->deviceType = d->interfaceType = type;
-    snprintf(d->deviceID, 64, "%s", sn);
-    snprintf(d->cameraName, 64, "Stand-in %s", model);
-    snprintf(d->serialNumber, 64, "%s", sn);
-    snprintf(d->vendorName, 64, "Stand-in Vision");
-    snprintf(d->modelName, 64, "%s", model);
-    snprintf(d->manufactureInfo, 64, "simulated");
-    snprintf(d->deviceVersion, 64, "%s 1.0", model);
-    snprintf(d->interfaceName, 128, "%s", interfaceName);
-    snprintf(c->val[fDeviceModelName].s, 64, "%s", model);
+    snprintf(d->deviceID, sizeof d->deviceID, "%s", sn);
+    snprintf(d->cameraName, sizeof d->cameraName, "Stand-in %s", model);
+    snprintf(d->serialNumber, sizeof d->serialNumber, "%s", sn);
+    snprintf(d->vendorName, sizeof d->vendorName, "Stand-in Vision");
+    snprintf(d->modelName, sizeof d->modelName, "%s", model);
+    snprintf(d->manufactureInfo, sizeof d->manufactureInfo, "simulated");
+    snprintf(d->deviceVersion, sizeof d->deviceVersion, "%s 1.0", model);
+    snprintf(d->interfaceName, sizeof d->interfaceName, "%s", interfaceName);
+    snprintf(c->val[fDeviceModelName].s, sizeof c->val[fDeviceModelName].s, "%s", model);
     c->val[fWidth].i = 640;
     c->val[fHeight].i = 480;
     c->val[fPixelFormat].i = eidPixelMono8;
@@ -242,12 +242,12 @@ __attribute__((constructor)) static void init(void)
 {
     EidGigeDeviceInfo *g = &cameras[0].info.stSpecialInfo.gige;
     describe(&cameras[0], eidInterfaceTypeGige, "SG1000001", "SG-100", "stand-in GigE port");
-    snprintf(g->macAddress, 64, "02:00:5e:00:00:01");
-    snprintf(g->ipAddress, 64, "192.0.2.10");
-    snprintf(g->subnetMask, 64, "255.255.255.0");
-    snprintf(g->defaultGateWay, 64, "192.0.2.1");
+    snprintf(g->macAddress, sizeof g->macAddress, "02:00:5e:00:00:01");
+    snprintf(g->ipAddress, sizeof g->ipAddress, "192.0.2.10");
+    snprintf(g->subnetMask, sizeof g->subnetMask, "255.255.255.0");
+    snprintf(g->defaultGateWay, sizeof g->defaultGateWay, "192.0.2.1");
     g->isIpValid = 1;
-    snprintf(cameras[0].info.deviceID, 64, "%s", g->macAddress);
+    snprintf(cameras[0].info.deviceID, sizeof cameras[0].info.deviceID, "%s", g->macAddress);
     describe(&cameras[1], eidInterfaceTypeUsb, "SU2000002", "SU-200", "stand-in USB port");
 }
 
@@ -457,9 +457,9 @@ int eidForceIpAddress(void *camera, const char *ipAddr, const char *subnetMask, 
              && inet_pton(AF_INET, gateway, &a) == 1 ? eidErrorOK : eidErrorInvalidParameter;
     if (!rc) {
         EidGigeDeviceInfo *g = &c->info.stSpecialInfo.gige;
-        snprintf(g->ipAddress, 64, "%s", ipAddr);
-        snprintf(g->subnetMask, 64, "%s", subnetMask);
-        snprintf(g->defaultGateWay, 64, "%s", gateway);
+        snprintf(g->ipAddress, sizeof g->ipAddress, "%s", ipAddr);
+        snprintf(g->subnetMask, sizeof g->subnetMask, "%s", subnetMask);
+        snprintf(g->defaultGateWay, sizeof g->defaultGateWay, "%s", gateway);
         g->isIpValid = 1;
     }
     pthread_mutex_unlock(&lock);
