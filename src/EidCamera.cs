@@ -697,8 +697,7 @@ namespace EasyIDSDK_Net
         {
             // The returned pointer is only copied into a managed string. No native release call
             // follows it here.
-            IntPtr ptr = eidGetVersion();
-            return Marshal.PtrToStringAnsi(ptr);
+            return Marshal.PtrToStringAnsi(eidGetVersion());
         }
         
         /// <summary>
